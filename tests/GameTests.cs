@@ -125,6 +125,20 @@ public class GameTests
     }
 
     [Fact]
+    public void EachTailsTakesAHeartUntilGameOverStopsFlipping()
+    {
+        CoinFlip coin = StartCoinFlip(6);
+        for (int lives = 4; lives >= 0; lives--)
+        {
+            Flip();
+            Assert.Equal(lives, coin.heartObjects.Count(heart => heart.activeSelf));
+        }
+        Assert.True(coin.gameOverScreen.activeSelf);
+        Press();
+        Assert.False(coin.anim.GetBool("Spin"));
+    }
+
+    [Fact]
     public void ChanceCostsFiveHundredAndStopsAtOneHundredPercent()
     {
         CoinFlip coin = StartCoinFlip(0);

@@ -151,6 +151,7 @@ public class CoinFlip : MonoBehaviour
         {
             isHeads = false;
             currentCombo = 0;
+            lives--;
 
             int pointsLost = Mathf.CeilToInt(score * 0.1f);
             score = Mathf.Max(0, score - pointsLost);
