@@ -191,10 +191,11 @@ public class GameTests
     }
 
     [Fact]
-    public void MenuFadesToBlackAndLoadsTheMainMenu()
+    public void MenuFadesToBlackAndLoadsTheMainMenuEvenWhenPaused()
     {
         StartCoinFlip(0);
         Player.Run(1f);
+        Click("Pause");
         Click("Menu");
         Assert.True(BlackFade.instance.gameObject.activeSelf);
         Player.Run(1.4f);

@@ -336,6 +336,7 @@ public class CoinFlip : MonoBehaviour
 
     public void LoadScene(int index)
     {
+        ResumeGame();
         blackFade.gameObject.SetActive(true);
         blackFade.FadeToBlack();
         StartCoroutine(LoadSceneWithDelay(index));
