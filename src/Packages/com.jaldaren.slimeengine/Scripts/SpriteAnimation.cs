@@ -39,7 +39,7 @@ namespace SlimeEngine.Components
                 timeSinceLastFrame = 0;
                 spriteRenderer.sprite = sprites[currentFrame];
 
-                if (currentFrame++ + 1 == sprites.Length)
+                if (++currentFrame == sprites.Length)
                 {
                     currentFrame = 0;
 
